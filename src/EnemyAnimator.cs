@@ -3,7 +3,6 @@ using MovementEffects;
 using System.Collections.Generic;
 using System.Numerics;
 using UnityEngine;
-using DG.Tweening;
 
 namespace com.RalleVel.RabbitsVsMutants
 {

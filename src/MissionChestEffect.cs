@@ -1,4 +1,3 @@
-using DG.Tweening;
 using EZCameraShake;
 using UnityEngine;
 using UnityEngine.UI;

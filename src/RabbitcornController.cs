@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Numerics;
 using MovementEffects;
-using Numerics_Framework;
 using UnityEngine;
 
 namespace com.RalleVel.RabbitsVsMutants

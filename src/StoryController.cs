@@ -1,5 +1,4 @@
 using System;
-using Numerics_Framework;
 using UnityEngine;
 
 namespace com.RalleVel.RabbitsVsMutants

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using MovementEffects;
-using Numerics_Framework;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

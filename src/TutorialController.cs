@@ -1,6 +1,5 @@
 using System;
 using MovementEffects;
-using Numerics_Framework;
 using UnityEngine;
 using UnityEngine.UI;
 namespace com.RalleVel.RabbitsVsMutants

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MovementEffects;
-using Numerics_Framework;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,10 @@
+// Stand-in for Stan's Assets' native message box: prints the message.
+using System;
+
+public class MobileNativeMessage
+{
+    public MobileNativeMessage(string title, string message)
+    {
+        Console.WriteLine($"[Message] {title}: {message}");
+    }
+}
