@@ -46,7 +46,12 @@ namespace Tests
         class Counter : ITickable
         {
             public int Ticks;
-            public void Tick(float realDeltaTime) => Ticks++;
+            public System.Action OnTick;
+            public void Tick(float realDeltaTime)
+            {
+                Ticks++;
+                OnTick?.Invoke();
+            }
         }
 
         [Fact]
@@ -74,6 +79,22 @@ namespace Tests
             Engine.RunFrame(0.1f);
             Assert.Equal(0, late.Ticks);
             Assert.Equal(3, counter.Ticks);
+        }
+
+        [Fact]
+        public void UpdateManagerKeepsTickingTheOthersWhenOneRemovesItselfInItsTick()
+        {
+            Engine.Reset();
+            var manager = new GameObject("UpdateManager").AddComponent<UpdateManager>();
+            var leaving = new Counter();
+            var staying = new Counter();
+            leaving.OnTick = () => manager.Remove(leaving);
+            manager.Add(leaving);
+            manager.Add(staying);
+            Engine.RunFrame(0.1f);
+            Engine.RunFrame(0.1f);
+            Assert.Equal(1, leaving.Ticks);
+            Assert.Equal(2, staying.Ticks);
         }
 
         [Fact]

@@ -152,7 +152,9 @@ namespace com.RalleVel {
             _lastUpdateDateTime = DateTime.Now;
 
             List<ITickable> delete = new List<ITickable>();
-            foreach (ITickable item in _componentsList) {
+            // By index: a Remove during a tick nulls a slot, which would end a foreach.
+            for (int i = 0; i < _componentsList.Count; i++) {
+                ITickable item = _componentsList[i];
                 if (item != null) {
                     item.Tick(realDeltaTime);
                 } else {
