@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using Host;
+using Xunit.Sdk;
+
+namespace Tests
+{
+    /// <summary>A typed session with the start program: its own scene and command reader, with what it
+    /// prints captured.</summary>
+    sealed class Session : IDisposable
+    {
+        static readonly TextWriter Terminal = Console.Out;
+        readonly StringWriter _output = new StringWriter();
+
+        public readonly string Data;
+        public bool Running = true;
+
+        public Session(string data = null, int seed = 1)
+        {
+            Data = data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Console.SetOut(_output);
+            GameHost.Start(Data, seed);
+        }
+
+        public string Output => _output.ToString();
+
+        public string Run(params string[] lines)
+        {
+            int from = _output.GetStringBuilder().Length;
+            foreach (var line in lines)
+                if (Running)
+                    Running = GameHost.Execute(line);
+            return _output.ToString().Substring(from);
+        }
+
+        public string Look() => Run("look");
+
+        /// <summary>Taps five times a round, a tenth of a second apart, until the screen shows the text.</summary>
+        public string TapUntil(string text, int rounds = 1000)
+        {
+            for (int i = 0; i < rounds; i++)
+            {
+                var look = Look();
+                if (look.Contains(text))
+                    return look;
+                Run("tap 5", "wait 0.1");
+            }
+            throw new XunitException($"never saw \"{text}\":\n{Look()}");
+        }
+
+        public string ReachLevel(int level) => TapUntil($"CurrentLevel: {level}{Environment.NewLine}");
+
+        /// <summary>Level 2's mission unlocks the first helper; the shop then sells it.</summary>
+        public string BuyFirstHelper()
+        {
+            ReachLevel(2);
+            Run("click Missions", "wait 1", "click Claim", "wait 2", "click CloseReward", "click Upgrades", "wait 1");
+            TapUntil("[BuyHelper]");
+            return Run("click BuyHelper", "wait 1", "click Helper", "click Buy", "wait 1", "look");
+        }
+
+        public void Dispose() => Console.SetOut(Terminal);
+    }
+}
