@@ -206,7 +206,7 @@ namespace com.RalleVel.RabbitsVsMutants {
         }
 
         public void PlayRandomHitSound() {
-
+            PlayHitFxSound(_hitsSoundList[Random.Range(0, _hitsSoundList.Count)]);
         }
     }
 }

@@ -34,6 +34,7 @@ namespace com.RalleVel.RabbitsVsMutants
 
         public void GetReward()
         {
+            Singleton<PlayerController>.Instance.AddMoney(_levelMoneyMultiplier * Singleton<PlayerController>.Instance.Level, PlayerController.MoneyChangeReason.MissionReward);
         }
     }
 }

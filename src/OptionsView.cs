@@ -186,7 +186,7 @@ namespace com.RalleVel.RabbitsVsMutants
                 UM_GameServiceManager.OnConnectionStateChnaged -= UM_GameServiceManager_OnConnectionStateChnaged_ShowRanking;
 
                 Singleton<OfflineController>.Instance.OmitOfflineProgression = true;
-                SA.Common.Pattern.Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI("leaderboard_ranking");
+                SA.Common.Pattern.Singleton<UM_GameServiceManager>.Instance.ShowLeaderBoardUI("leaderboard_level_ranking");
 
                 return;
             }

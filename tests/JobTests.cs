@@ -34,7 +34,9 @@ namespace Tests
         {
             using var game = new Session();
             game.Run("wait 2");
-            Assert.Contains("WaveDamageLeft: 4" + NL, game.Run("tap 3", "look"));
+            var hit = game.Run("tap 3", "look");
+            Assert.Contains("WaveDamageLeft: 4" + NL, hit);
+            Assert.Contains("[Audio] play hitsSoundList", hit);
             var cleared = game.Run("tap 2", "wait 1", "look");
             Assert.Contains("Money: 6", cleared);
             Assert.Contains("WaveDamageLeft: 0" + NL, cleared);
@@ -312,6 +314,10 @@ namespace Tests
                 Assert.Contains("[GameServices] ShowAchievementsUI", services);
                 Assert.Contains("[GameServices] ShowLeaderBoardUI leaderboard_level_ranking", services);
                 Assert.Contains("[Share] Tap with me!: Bunnies need your help: https://", services);
+                typeof(UM_GameServiceManager).GetProperty("IsConnected").SetValue(UM_GameServiceManager.Instance, false);
+                var connected = game.Run("click Ranking");
+                Assert.Contains("[GameServices] Connect", connected);
+                Assert.Contains("[GameServices] ShowLeaderBoardUI leaderboard_level_ranking", connected);
                 game.Run("pause");
             }
             using var again = new Session(data);
@@ -411,7 +417,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RewardAssetsUnlockTheirHelper()
+        public void RewardAssetsUnlockTheirHelperAndPayMoney()
         {
             using var game = new Session();
             game.Run("wait 1");
@@ -422,6 +428,14 @@ namespace Tests
             Assert.True(FriendsController.Instance.FriendsState[archer].Unlocked);
             game.Run("click Upgrades", "wait 1");
             game.TapUntil("[BuyHelper]");
+
+            var moneyReward = ScriptableObject.CreateInstance<MoneyReward>();
+            typeof(MoneyReward).GetField("_levelMoneyMultiplier", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(moneyReward, 5);
+            game.Run("click UpgradeTap", "wait 1");
+            var money = PlayerController.Instance.Money;
+            moneyReward.GetReward();
+            Assert.Equal(money + 5 * 2, PlayerController.Instance.Money);
+            Assert.Contains($"Money: {money + 10}" + NL, game.Look());
         }
     }
 }
