@@ -23,6 +23,9 @@ namespace Tests
             Assert.Equal(new BigInteger(10 * 6 / 4), new GoldEnemyEquation(10, 1.5f, 4).Calc(4));
             // The boss gold divides before it multiplies: 10 * 6 / 4 = 15, then * 3.
             Assert.Equal(new BigInteger(45), new GoldBossEquation(10, 1.5f, 4, 3).Calc(4));
+            Assert.Equal(new BigInteger(10 * 6), new LifeEnemyEquation(10, 1.5f).Calc(4));
+            Assert.Equal(new BigInteger(10 * 6 * 4), new LifeBossEquation(10, 1.5f, 4).Calc(4));
+            Assert.Equal(new BigInteger(45), new GoldResetEquation(10, 1.5f, 4, 3).Calc(4));
             Assert.Equal(new BigInteger(7), new DamageGeneralEquation(7, 2f).Calc(1));
             // Level 101 at power 2 is far past a long; the curve stays exact.
             Assert.Equal(BigInteger.Pow(new BigInteger(2), new BigInteger(100)) + 100, new CostEquation(1, 2f).Calc(101));

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using com.RalleVel.RabbitsVsMutants;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The branches and error paths the jobs rest on, through the start program.</summary>
+    public class BranchTests
+    {
+        static string NewData() => Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+        [Fact]
+        public void AnUnreadableSaveIsReportedAndTheGameStartsFresh()
+        {
+            var data = NewData();
+            Directory.CreateDirectory(data);
+            File.WriteAllText(data + PersistanceManager.FILENAME, "not a save");
+            using var game = new Session(data);
+            Assert.Contains("Error: ", game.Output);
+            Assert.Contains("CurrentLevel: 1" + Environment.NewLine, game.Run("wait 2", "look"));
+        }
+
+        [Fact]
+        public void ResetIsRefusedBelowItsLevelAndDrawsNoTreasureWithoutUnlockedHelpers()
+        {
+            using var game = new Session();
+            var locked = game.Run("click Treasures", "wait 1", "look");
+            Assert.Contains("[TimeTravel (off)]", locked);
+            Assert.Contains("ResetButton: Unlock at | Level 3", locked);
+            game.Run("click CloseMenu", "wait 1");
+            game.ReachLevel(3);
+            var reset = game.Run("click Treasures", "wait 1", "click TimeTravel", "wait 1", "click Reset", "wait 1", "look");
+            Assert.Contains("TreasureInfo: <b>No treasure earned!</b> | You must unlock new bunnies!", reset);
+            Assert.DoesNotContain("[TreasureInfo]", reset);
+            Assert.Contains("[Continue]", reset);
+        }
+
+        [Fact]
+        public void OfflineEarningsStopAtTheMaximumTime()
+        {
+            var data = NewData();
+            using (var first = new Session(data))
+            {
+                first.BuyFirstHelper();
+                first.Run("pause");
+            }
+            var path = data + PersistanceManager.FILENAME;
+            SaveData save;
+            using (var file = File.OpenRead(path))
+                save = (SaveData)new BinaryFormatter().Deserialize(file);
+            save.LastUpdateTicks -= TimeSpan.FromHours(5).Ticks;
+            using (var file = File.Create(path))
+                new BinaryFormatter().Serialize(file, save);
+
+            using var game = new Session(data);
+            var offer = game.Look();
+            Assert.Contains("RewardSliderInfo: Time offline: 5h (max: 2h)", offer);
+            Assert.Contains("RewardSlider: 1" + Environment.NewLine, offer);
+        }
+
+        [Fact]
+        public void AFinishedTutorialAndASeenStoryAreNotShownAgain()
+        {
+            var data = NewData();
+            using (var first = new Session(data))
+            {
+                first.Run("click TutorialNext", "click TutorialNext", "click TutorialNext", "wait 1", "tap 5", "wait 2", "tap 5");
+                first.ReachLevel(2);
+                first.Run("wait 3", "click Next", "wait 3", "click Next", "wait 1", "pause");
+            }
+            using var game = new Session(data);
+            var look = game.Run("wait 1", "look");
+            Assert.DoesNotContain("(StepImage)", look);
+            Assert.DoesNotContain("(HandTutorial)", look);
+            Assert.DoesNotContain("CharacterName", look);
+        }
+    }
+}
