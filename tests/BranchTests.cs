@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
 using com.RalleVel.RabbitsVsMutants;
 using Xunit;
 
@@ -40,19 +39,7 @@ namespace Tests
         [Fact]
         public void OfflineEarningsStopAtTheMaximumTime()
         {
-            var data = NewData();
-            using (var first = new Session(data))
-            {
-                first.BuyFirstHelper();
-                first.Run("pause");
-            }
-            var path = data + PersistanceManager.FILENAME;
-            SaveData save;
-            using (var file = File.OpenRead(path))
-                save = (SaveData)new BinaryFormatter().Deserialize(file);
-            save.LastUpdateTicks -= TimeSpan.FromHours(5).Ticks;
-            using (var file = File.Create(path))
-                new BinaryFormatter().Serialize(file, save);
+            var data = Session.AwayWithAHelper(TimeSpan.FromHours(5));
 
             using var game = new Session(data);
             var offer = game.Look();

@@ -198,19 +198,7 @@ namespace Tests
         [Fact]
         public void OfflineEarningsAtStartAndOnResumeOfferToDoubleThem()
         {
-            var data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            using (var first = new Session(data))
-            {
-                first.BuyFirstHelper();
-                first.Run("pause");
-            }
-            var path = data + PersistanceManager.FILENAME;
-            SaveData save;
-            using (var file = File.OpenRead(path))
-                save = (SaveData)new BinaryFormatter().Deserialize(file);
-            save.LastUpdateTicks -= TimeSpan.FromHours(1).Ticks;
-            using (var file = File.Create(path))
-                new BinaryFormatter().Serialize(file, save);
+            var data = Session.AwayWithAHelper(TimeSpan.FromHours(1));
 
             using var game = new Session(data);
             var offer = game.Run("look");

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using com.RalleVel.RabbitsVsMutants;
 using Host;
 using Xunit.Sdk;
 
@@ -57,6 +59,26 @@ namespace Tests
             Run("click Missions", "wait 1", "click Claim", "wait 2", "click CloseReward", "click Upgrades", "wait 1");
             TapUntil("[BuyHelper]");
             return Run("click BuyHelper", "wait 1", "click Helper", "click Buy", "wait 1", "look");
+        }
+
+        /// <summary>A save folder whose game bought the first helper and was paused the given time ago.</summary>
+        public static string AwayWithAHelper(TimeSpan away)
+        {
+            string data;
+            using (var first = new Session())
+            {
+                first.BuyFirstHelper();
+                first.Run("pause");
+                data = first.Data;
+            }
+            var path = data + PersistanceManager.FILENAME;
+            SaveData save;
+            using (var file = File.OpenRead(path))
+                save = (SaveData)new BinaryFormatter().Deserialize(file);
+            save.LastUpdateTicks -= away.Ticks;
+            using (var file = File.Create(path))
+                new BinaryFormatter().Serialize(file, save);
+            return data;
         }
 
         public void Dispose() => Console.SetOut(Terminal);
