@@ -223,8 +223,6 @@ namespace UnityEngine
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 
-        public int childCount => Children.Count;
-        public Transform GetChild(int index) => Children[index];
         public IEnumerator<Transform> GetEnumerator() => Children.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

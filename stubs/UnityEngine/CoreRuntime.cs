@@ -302,19 +302,18 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
         public static int width => 1080;
         public static int height => 1920;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
     }
 
     public class Camera : Behaviour
     {
-        [SerializeField] public float orthographicSize = 5;
+        public float orthographicSize = 5;
 
         public static Camera main => Engine.Find<Camera>();
 
@@ -345,7 +344,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 

@@ -18,12 +18,6 @@ namespace UnityEngine.EventSystems
                 current = null;
         }
 
-        private void OnDestroy()
-        {
-            if (ReferenceEquals(current, this))
-                current = null;
-        }
-
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();

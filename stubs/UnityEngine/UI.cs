@@ -101,11 +101,6 @@ namespace UnityEngine.Events
             _listeners += call;
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners -= call;
-        }
-
         public void AddPersistentListener(Object target, string methodName)
         {
             _persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
