@@ -152,23 +152,29 @@ namespace Host
                 {
                     var value = field.GetValue(target);
                     var name = field.Name.TrimStart('_');
+                    var element = field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : null;
                     if (value == null && IsAsset(field.FieldType))
                         field.SetValue(target, Asset(field.FieldType, name));
-                    else if (field.FieldType.IsGenericType && IsAsset(field.FieldType.GetGenericArguments()[0]) && (value == null || ((IList)value).Count == 0))
+                    else if (element != null && IsAsset(element) && (value == null || ((IList)value).Count == 0))
                     {
                         var list = (IList)Activator.CreateInstance(field.FieldType);
                         for (int i = 1; i <= 3; i++)
-                            list.Add(Asset(field.FieldType.GetGenericArguments()[0], name + i));
+                            list.Add(Asset(element, name + i));
                         field.SetValue(target, list);
                     }
-                    else if (value is IList items && !(value is UnityEngine.Object))
+                    else if (value is IList items)
+                    {
                         foreach (var item in items)
-                            if (item != null && item.GetType().IsSerializable && !item.GetType().IsPrimitive && !(item is string))
+                            if (item != null && IsData(item.GetType()))
                                 Placeholders(item);
-                    if (value != null && field.FieldType.IsClass && field.FieldType.IsSerializable && !(value is string) && !(value is IList))
+                    }
+                    else if (value != null && IsData(field.FieldType))
                         Placeholders(value);
                 }
         }
+
+        /// <summary>Serializable plain data that may hold art fields of its own.</summary>
+        static bool IsData(Type type) => type.IsClass && type.IsSerializable && type != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(type);
 
         static bool IsAsset(Type type) => type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Texture2D);
 
