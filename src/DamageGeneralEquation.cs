@@ -1,17 +1,9 @@
-using System.Numerics;
-
 namespace com.RalleVel.RabbitsVsMutants {
-    public class DamageGeneralEquation : IEquation {
-        private int _base;
-        private float _power;
-
-        public DamageGeneralEquation(int baseValue, float powerValue) {
-            this._base = baseValue;
-            this._power = powerValue;
-        }
-
-        public BigInteger Calc(BigInteger level) {
-            return (BigInteger)this._base * (level - 1 + BigInteger.Pow(this._power, level - 1));
+    /// <summary>
+    /// The same curve as the enemy life: base * (level - 1 + power^(level - 1)).
+    /// </summary>
+    public class DamageGeneralEquation : LifeEnemyEquation {
+        public DamageGeneralEquation(int baseValue, float powerValue) : base(baseValue, powerValue) {
         }
     }
 }
