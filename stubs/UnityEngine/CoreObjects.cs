@@ -134,8 +134,6 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        internal bool PendingDestroy;
-
         public GameObject gameObject { get; private set; }
         public Transform transform => gameObject.transform;
 

@@ -12,7 +12,7 @@ namespace UnityEngine
     public static class Engine
     {
         static readonly List<GameObject> _objects = new List<GameObject>();
-        static readonly List<Object> _pendingDestroy = new List<Object>();
+        static readonly List<GameObject> _pendingDestroy = new List<GameObject>();
         static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
         static bool _inFrame;
@@ -134,58 +134,27 @@ namespace UnityEngine
 
         internal static void Register(GameObject o) => _objects.Add(o);
 
+        /// <summary>The game destroys whole objects only; they go at the end of the frame.</summary>
         internal static void Destroy(Object target)
         {
-            if (target is null || target.Destroyed)
+            var o = (GameObject)target;
+            if (o is null || o.Destroyed)
                 return;
-            if (target is Component c && !(target is Transform))
-                c.PendingDestroy = true;
-            else
-            {
-                var o = target is GameObject g ? g : ((Component)target).gameObject;
-                foreach (var t in o.GetComponentsInChildren<Transform>(true))
-                    t.gameObject.PendingDestroy = true;
-                target = o;
-            }
-            _pendingDestroy.Add(target);
+            foreach (var t in o.GetComponentsInChildren<Transform>(true))
+                t.gameObject.PendingDestroy = true;
+            _pendingDestroy.Add(o);
         }
 
         static void DestroyPending()
         {
             while (_pendingDestroy.Count > 0)
             {
-                var target = _pendingDestroy[0];
+                var o = _pendingDestroy[0];
                 _pendingDestroy.RemoveAt(0);
-                if (target.Destroyed)
+                if (o.Destroyed)
                     continue;
-                if (target is GameObject o)
-                {
-                    var tree = o.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList();
-                    var behaviours = tree.SelectMany(g => g.Components).OfType<MonoBehaviour>().ToList();
-                    foreach (var b in behaviours.Where(b => b.OnEnableSent))
-                    {
-                        b.OnEnableSent = false;
-                        Send(b, "OnDisable");
-                    }
-                    foreach (var b in behaviours.Where(b => b.Awoken))
-                        Send(b, "OnDestroy");
-                    o.transform.SetParent(null);
-                    foreach (var g in tree)
-                        MarkDestroyed(g);
-                }
-                else
-                {
-                    var c = (Component)target;
-                    if (c is MonoBehaviour b)
-                    {
-                        if (b.OnEnableSent)
-                            Send(b, "OnDisable");
-                        if (b.Awoken)
-                            Send(b, "OnDestroy");
-                    }
-                    c.gameObject.Components.Remove(c);
-                    c.Destroyed = true;
-                }
+                Unload(o.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList());
+                o.transform.SetParent(null);
             }
         }
 
@@ -200,7 +169,7 @@ namespace UnityEngine
         static List<MonoBehaviour> LiveBehaviours() =>
             _objects.Where(o => !o.IsPrefab).SelectMany(o => o.Components).OfType<MonoBehaviour>().ToList();
 
-        static bool Runs(MonoBehaviour b) => !b.Destroyed && !b.PendingDestroy && !b.gameObject.PendingDestroy && b.isActiveAndEnabled;
+        static bool Runs(MonoBehaviour b) => !b.Destroyed && !b.gameObject.PendingDestroy && b.isActiveAndEnabled;
 
         /// <summary>Sends Awake, OnEnable and OnDisable through an object tree as its active state now asks.</summary>
         internal static void Refresh(GameObject o)
@@ -224,7 +193,7 @@ namespace UnityEngine
                 b.Awoken = true;
                 Send(b, "Awake");
             }
-            bool enable = b.Awoken && o.activeInHierarchy && b.enabled && !b.PendingDestroy && !o.PendingDestroy;
+            bool enable = b.Awoken && o.activeInHierarchy && b.enabled && !o.PendingDestroy;
             if (enable && !b.OnEnableSent)
             {
                 b.OnEnableSent = true;
