@@ -73,9 +73,10 @@ namespace com.RalleVel.RabbitsVsMutants
                 try
                 {
                     var Bf = new BinaryFormatter();
-                    FileStream file = File.Open(filePath, FileMode.Open);
-                    saveFile = (SaveData)Bf.Deserialize(file);
-                    file.Close();
+                    using (FileStream file = File.Open(filePath, FileMode.Open))
+                    {
+                        saveFile = (SaveData)Bf.Deserialize(file);
+                    }
 
                     if (saveFile == null)
                     {

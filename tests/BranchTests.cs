@@ -11,14 +11,22 @@ namespace Tests
         static string NewData() => Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
         [Fact]
-        public void AnUnreadableSaveIsReportedAndTheGameStartsFresh()
+        public void AnUnreadableSaveIsReportedTheGameStartsFreshAndItsNextSaveResumes()
         {
             var data = NewData();
             Directory.CreateDirectory(data);
             File.WriteAllText(data + PersistanceManager.FILENAME, "not a save");
+            using (var first = new Session(data))
+            {
+                Assert.Contains("Error: ", first.Output);
+                Assert.Contains("CurrentLevel: 1" + Environment.NewLine, first.Run("wait 2", "look"));
+                Assert.DoesNotContain("Error: ", first.Run("pause"));
+                first.ReachLevel(2);
+                first.Run("pause");
+            }
             using var game = new Session(data);
-            Assert.Contains("Error: ", game.Output);
-            Assert.Contains("CurrentLevel: 1" + Environment.NewLine, game.Run("wait 2", "look"));
+            Assert.DoesNotContain("Error: ", game.Output);
+            Assert.Contains("CurrentLevel: 2" + Environment.NewLine, game.Run("wait 2", "look"));
         }
 
         [Fact]
