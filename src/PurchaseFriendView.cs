@@ -154,7 +154,7 @@ namespace com.RalleVel.RabbitsVsMutants
             _purchaseFriendsScrollRect.normalizedPosition = Vector2.zero;
             SetScrollRectArrows();
 
-            PurchaseFriendPanel[] friendsPanel = _purchaseFriendsContent.GetComponentsInChildren<PurchaseFriendPanel>();
+            PurchaseFriendPanel[] friendsPanel = _purchaseFriendsContent.GetComponentsInChildren<PurchaseFriendPanel>(true);
 
             for (int i = 0; i < friendsPanel.Length; i++)
             {

@@ -115,6 +115,7 @@ namespace Tests
         {
             using var game = new Session();
             var look = game.BuyFirstHelper();
+            Assert.Contains("SelectedFriendName: Archer Bunny", look.Substring(0, look.IndexOf("> click Buy" + NL)));
             Assert.Contains("Archer Bunny(Clone) at", look);
             Assert.Contains("Name: Archer Bunny", look);
             Assert.Contains("Dps: 2", look);

@@ -52,13 +52,13 @@ namespace Tests
 
         public string ReachLevel(int level) => TapUntil($"CurrentLevel: {level}{Environment.NewLine}");
 
-        /// <summary>Level 2's mission unlocks the first helper; the shop then sells it.</summary>
+        /// <summary>Level 2's mission unlocks the first helper; the shop opens with it selected and sells it.</summary>
         public string BuyFirstHelper()
         {
             ReachLevel(2);
             Run("click Missions", "wait 1", "click Claim", "wait 2", "click CloseReward", "click Upgrades", "wait 1");
             TapUntil("[BuyHelper]");
-            return Run("click BuyHelper", "wait 1", "click Helper", "click Buy", "wait 1", "look");
+            return Run("click BuyHelper", "wait 1", "look", "click Buy", "wait 1", "look");
         }
 
         /// <summary>A save folder whose game bought the first helper and was paused the given time ago.</summary>
