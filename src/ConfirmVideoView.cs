@@ -131,6 +131,11 @@ namespace com.RalleVel.RabbitsVsMutants
         private void OnDestroy()
         {
             GoogleMobileAd.OnRewardedVideoLoaded -= GoogleMobileAd_OnRewardedVideoLoaded;
+            GoogleMobileAd.OnRewardedVideoStarted -= GoogleMobileAd_OnRewardedVideoStarted;
+            GoogleMobileAd.OnRewardedVideoAdFailedToLoad -= GoogleMobileAd_OnRewardedVideoAdFailedToLoad;
+            GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed;
+            GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication;
+            GoogleMobileAd.OnRewarded -= GoogleMobileAd_OnRewarded;
         }
 
         /// <summary>
@@ -245,6 +250,9 @@ namespace com.RalleVel.RabbitsVsMutants
         {
             GoogleMobileAd.OnRewardedVideoStarted -= GoogleMobileAd_OnRewardedVideoStarted;
             GoogleMobileAd.OnRewardedVideoAdFailedToLoad -= GoogleMobileAd_OnRewardedVideoAdFailedToLoad;
+            GoogleMobileAd.OnRewarded -= GoogleMobileAd_OnRewarded;
+            GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed;
+            GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication;
 
             GlobalSingleton<AnalyticsController>.Instance.SendAdverLoadFailed(_rewardReason, errorCode);
         }

@@ -405,7 +405,7 @@ namespace com.RalleVel.RabbitsVsMutants
         /// <summary>
         /// Handlers are added before the ad is shown, so no callback is missed. Start and
         /// load-failure handlers detach each other, as do close, leave and reward. Each pair
-        /// removes itself on whichever outcome comes first.
+        /// removes itself on whichever outcome comes first; a load failure removes all of them.
         /// </summary>
         public void BeginAutoTap()
         {
@@ -429,12 +429,15 @@ namespace com.RalleVel.RabbitsVsMutants
         }
 
         /// <summary>
-        /// After a load failure, close, leave and reward stay subscribed until one of them fires.
+        /// A load failure ends the attempt, so every handler of it is removed.
         /// </summary>
         private void GoogleMobileAd_OnRewardedVideoAdFailedToLoad_AutoTap(int errorCode)
         {
             GoogleMobileAd.OnRewardedVideoStarted -= GoogleMobileAd_OnRewardedVideoStarted_AutoTap;
             GoogleMobileAd.OnRewardedVideoAdFailedToLoad -= GoogleMobileAd_OnRewardedVideoAdFailedToLoad_AutoTap;
+            GoogleMobileAd.OnRewarded -= GoogleMobileAd_OnRewarded_AutoTap;
+            GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_AutoTap;
+            GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_AutoTap;
 
             GlobalSingleton<AnalyticsController>.Instance.SendAdverLoadFailed("Autotap", errorCode);
         }
@@ -503,6 +506,9 @@ namespace com.RalleVel.RabbitsVsMutants
         {
             GoogleMobileAd.OnRewardedVideoStarted -= GoogleMobileAd_OnRewardedVideoStarted_MoneyMultiply;
             GoogleMobileAd.OnRewardedVideoAdFailedToLoad -= GoogleMobileAd_OnRewardedVideoAdFailedToLoad_MoneyMultiply;
+            GoogleMobileAd.OnRewarded -= GoogleMobileAd_OnRewarded_MoneyMultiply;
+            GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_MoneyMultiply;
+            GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_MoneyMultiply;
 
             GlobalSingleton<AnalyticsController>.Instance.SendAdverLoadFailed("Enemies Money Multiply", errorCode);
         }
