@@ -35,6 +35,7 @@ namespace com.RalleVel.RabbitsVsMutants
             if (Singleton<PlayerController>.HasInstance)
             {
                 Singleton<PlayerController>.Instance.OnTapDamage -= EffectTap;
+                Singleton<PlayerController>.Instance.OnMoneyChange -= EffectTextMoney;
             }
         }
 

@@ -99,11 +99,10 @@ namespace com.RalleVel.RabbitsVsMutants
                 // * 4 - 60 = 1180. It is recomputed on every iteration with the same result.
                 float width = (CELL_SIZE + CELL_SPACING) * Mathf.CeilToInt(FriendsController.Instance.FriendsState.Count / 2f) - CELL_SPACING;
                 _purchaseFriendsContent.sizeDelta = new Vector2(width, _purchaseFriendsContent.sizeDelta.y);
-
-                // Runs inside the loop, so the handler is added once per companion and fires that
-                // many times per event.
-                FriendsController.Instance.OnFriendAdded += FriendsController_OnFriendAdded;
             }
+
+            // Added once, after the loop, so OnDestroy's single removal drops it.
+            FriendsController.Instance.OnFriendAdded += FriendsController_OnFriendAdded;
 
             // No branch matches once four or more companions are owned, so the cost text is left
             // unchanged.

@@ -58,6 +58,11 @@ namespace com.RalleVel.RabbitsVsMutants
             {
                 FriendsController.Instance.OnFriendUnlocked -= FriendsController_OnFriendUnlocked;
             }
+
+            if (ResetController.HasInstance)
+            {
+                ResetController.Instance.OnCanResetChange -= ResetController_OnCanResetChange;
+            }
         }
 
         public void Initialize()

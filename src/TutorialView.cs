@@ -51,6 +51,11 @@ namespace com.RalleVel.RabbitsVsMutants
                 TutorialController.Instance.OnFinishImagesTutorial -= FinishTutorial;
                 _firstNextStepAnimation.OnEnd -= ChangeSprite;
             }
+
+            if (PlayerController.HasInstance)
+            {
+                PlayerController.Instance.OnTapDamage -= EnableTapAnimation;
+            }
         }
 
         // ----- public methods -----
