@@ -38,20 +38,23 @@ namespace com.RalleVel.RabbitsVsMutants
 		[SerializeField]
 		private RectTransform[] _activateOnOpened;
 		private Sprite _finalSprite;
+		private bool _opened;
 
 		/// <summary>
 		/// Resets for reuse: if the opening finished, _finalSprite holds the original chest sprite
-		/// and is put back; if it was cut short it holds the target sprite, which is then written
-		/// into the image.
+		/// and is put back; if it was cut short the image still shows the closed chest, and the
+		/// opening's end is no longer awaited.
 		/// </summary>
 		protected virtual void OnDisable()
 		{
 			_scaler.enabled = false;
+			_openAnimation.OnEnd -= EndAnimation;
 
-			if (_finalSprite != null)
+			if (_opened)
 			{
 				_image.sprite = _finalSprite;
 				_finalSprite = null;
+				_opened = false;
 			}
 
 			for (int i = 0; i < _activateOnOpened.Length; i++)
@@ -86,6 +89,7 @@ namespace com.RalleVel.RabbitsVsMutants
 			Sprite tmpSprite = _image.sprite;
 			_image.sprite = _finalSprite;
 			_finalSprite = tmpSprite;
+			_opened = true;
 			
 			for (int i = 0; i < _activateOnOpened.Length; i++)
 				_activateOnOpened[i].gameObject.SetActive(true);
