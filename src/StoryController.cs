@@ -116,8 +116,8 @@ namespace com.RalleVel.RabbitsVsMutants
             // nothing is subscribed.
             if (_currentStoryIndex < _storyDialogues.Length)
             {
-                CheckStory();
                 CombatController.Instance.OnCurrentLevelChange += CombatController_OnCurrentLevelChange;
+                CheckStory();
             }
         }
 
@@ -153,10 +153,10 @@ namespace com.RalleVel.RabbitsVsMutants
             _currentStoryIndex++;
             if (_currentStoryIndex < _storyDialogues.Length)
             {
-                // CheckStory runs before the listener is added back, so a shown story removes that
-                // listener before it goes on.
-                CheckStory();
+                // The listener is added back before CheckStory, so a story shown at once removes it
+                // again.
                 CombatController.Instance.OnCurrentLevelChange += CombatController_OnCurrentLevelChange;
+                CheckStory();
             }
             else
             {

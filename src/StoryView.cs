@@ -51,6 +51,8 @@ namespace com.RalleVel.RabbitsVsMutants
 
         private bool _storyClosed = default;
 
+        private CoroutineHandle _writeTextHandle = default;
+
         // ----- public methods -----
 
         public void Show(StoryDialogue storyDialogue)
@@ -66,9 +68,9 @@ namespace com.RalleVel.RabbitsVsMutants
         {
             _characterImage.sprite = bobble.CharacterSprite;
             _characterNameText.text = bobble.CharacterName;
-            // Each bubble starts its own typing coroutine, so Next must only advance once typing
-            // has ended.
-            Timing.RunCoroutine(WriteText());
+            // Each bubble stops the previous bubble's typing coroutine and starts its own.
+            Timing.KillCoroutines(_writeTextHandle);
+            _writeTextHandle = Timing.RunCoroutine(WriteText());
         }
 
         private void NextBobble()
@@ -121,11 +123,11 @@ namespace com.RalleVel.RabbitsVsMutants
 
         private void Hide()
         {
-            // OnStoryClose fires before the panel hides, so the listener can open the next story
+            // OnStoryClose fires after the panel hides, so the listener can open the next story
             // at once.
-            OnStoryClose?.Invoke();
             AudioController.Instance.PlayCloseButtonSound();
             _storyPanel.gameObject.SetActive(false);
+            OnStoryClose?.Invoke();
         }
 
         public void Next()

@@ -56,6 +56,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AStoryOpenWhileTheLevelRisesIsShownOnceAndTheNextOpensAsItCloses()
+        {
+            var data = NewData();
+            using (var first = new Session(data))
+            {
+                first.ReachLevel(2);
+                first.Run("wait 1", "pause");
+            }
+            using var game = new Session(data);
+            game.ReachLevel(5);
+            var next = game.Run("wait 3", "click Next", "wait 3", "click Next", "wait 1", "look");
+            Assert.Contains("CharacterName: Scout", next);
+            game.ReachLevel(6);
+            game.Run("wait 3", "click Next", "wait 1");
+            Assert.Equal(2, StoryController.Instance.CurrentStoryIndex);
+        }
+
+        [Fact]
         public void AFinishedTutorialAndASeenStoryAreNotShownAgain()
         {
             var data = NewData();

@@ -261,11 +261,13 @@ namespace Tests
         {
             using var game = new Session();
             game.ReachLevel(2);
-            var typing = game.Run("wait 0.5", "look");
+            var typing = game.Run("wait 0.24", "look");
             Assert.Contains("CharacterName: Elder Bunny", typing);
             Assert.DoesNotContain("Dialogue: The mutants have reached the meadow.", typing);
             Assert.Contains("Dialogue: The mutants have reached the meadow.", game.Run("click Next", "look"));
-            Assert.Contains("Dialogue: Tap them", game.Run("click Next", "wait 3", "look"));
+            // The first line's typing ends with it: nothing types over the next bubble's start delay.
+            Assert.Contains("Dialogue: The mutants have reached the meadow." + NL, game.Run("click Next", "wait 0.1", "look"));
+            Assert.Contains("Dialogue: Tap them", game.Run("wait 3", "look"));
             Assert.DoesNotContain("CharacterName", game.Run("click Next", "wait 1", "look"));
         }
 
