@@ -28,6 +28,11 @@ namespace com.RalleVel.RabbitsVsMutants
         FriendState _friendSlot_3;
         FriendState _friendSlot_4;
 
+        CoroutineHandle _friendAttack_1;
+        CoroutineHandle _friendAttack_2;
+        CoroutineHandle _friendAttack_3;
+        CoroutineHandle _friendAttack_4;
+
         public FriendState FriendSlot_1 { get { return _friendSlot_1; } }
         public FriendState FriendSlot_2 { get { return _friendSlot_2; } }
         public FriendState FriendSlot_3 { get { return _friendSlot_3; } }
@@ -68,9 +73,9 @@ namespace com.RalleVel.RabbitsVsMutants
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(friendState);
                         if (OnFriendAdded != null) OnFriendAdded(friendState);
 
-                        // The timer repeats forever; the null check inside lets a cleared slot
-                        // stop dealing damage without stopping the timer.
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend1AttackRate, () =>
+                        // The timer repeats until Reset stops it; the null check inside lets a
+                        // cleared slot stop dealing damage.
+                        _friendAttack_1 = Timing.CallPeriodically(float.PositiveInfinity, _friend1AttackRate, () =>
                         {
                             if (_friendSlot_1 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend1AttackRate, Singleton<ProgressionController>.Instance.Friend1Damage));
@@ -86,7 +91,7 @@ namespace com.RalleVel.RabbitsVsMutants
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(friendState);
                         if (OnFriendAdded != null) OnFriendAdded(friendState);
 
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend2AttackRate, () =>
+                        _friendAttack_2 = Timing.CallPeriodically(float.PositiveInfinity, _friend2AttackRate, () =>
                         {
                             if (_friendSlot_2 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend2AttackRate, Singleton<ProgressionController>.Instance.Friend2Damage));
@@ -100,7 +105,7 @@ namespace com.RalleVel.RabbitsVsMutants
                         if (friendState.HasTreasure3) Singleton<TreasuresController>.Instance.AddTreasure(_friendsPrefabs[i].Treasure3, 3);
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(friendState);
                         if (OnFriendAdded != null) OnFriendAdded(friendState);
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend3AttackRate, () =>
+                        _friendAttack_3 = Timing.CallPeriodically(float.PositiveInfinity, _friend3AttackRate, () =>
                         {
                             if (_friendSlot_3 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend3AttackRate, Singleton<ProgressionController>.Instance.Friend3Damage));
@@ -115,7 +120,7 @@ namespace com.RalleVel.RabbitsVsMutants
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(friendState);
                         if (OnFriendAdded != null) OnFriendAdded(friendState);
 
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend4AttackRate, () =>
+                        _friendAttack_4 = Timing.CallPeriodically(float.PositiveInfinity, _friend4AttackRate, () =>
                         {
                             if (_friendSlot_4 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend4AttackRate, Singleton<ProgressionController>.Instance.Friend4Damage));
@@ -166,7 +171,7 @@ namespace com.RalleVel.RabbitsVsMutants
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(_friendSlot_1);
                         if (OnFriendAdded != null) OnFriendAdded(_friendSlot_1);
 
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend1AttackRate, () =>
+                        _friendAttack_1 = Timing.CallPeriodically(float.PositiveInfinity, _friend1AttackRate, () =>
                         {
                             if (_friendSlot_1 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend1AttackRate, Singleton<ProgressionController>.Instance.Friend1Damage));
@@ -188,7 +193,7 @@ namespace com.RalleVel.RabbitsVsMutants
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(_friendSlot_2);
                         if (OnFriendAdded != null) OnFriendAdded(_friendSlot_2);
 
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend2AttackRate, () =>
+                        _friendAttack_2 = Timing.CallPeriodically(float.PositiveInfinity, _friend2AttackRate, () =>
                         {
                             if (_friendSlot_2 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend2AttackRate, Singleton<ProgressionController>.Instance.Friend2Damage));
@@ -209,7 +214,7 @@ namespace com.RalleVel.RabbitsVsMutants
                         if (_friendSlot_3.HasTreasure3) Singleton<TreasuresController>.Instance.AddTreasure(friendPrefab.Treasure3, 3);
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(_friendSlot_3);
                         if (OnFriendAdded != null) OnFriendAdded(_friendSlot_3);
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend3AttackRate, () =>
+                        _friendAttack_3 = Timing.CallPeriodically(float.PositiveInfinity, _friend3AttackRate, () =>
                         {
                             if (_friendSlot_3 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend3AttackRate, Singleton<ProgressionController>.Instance.Friend3Damage));
@@ -231,7 +236,7 @@ namespace com.RalleVel.RabbitsVsMutants
                         Singleton<ProgressionController>.Instance.FriendsController_OnFriendChange(_friendSlot_4);
                         if (OnFriendAdded != null) OnFriendAdded(_friendSlot_4);
 
-                        Timing.CallPeriodically(float.PositiveInfinity, _friend4AttackRate, () =>
+                        _friendAttack_4 = Timing.CallPeriodically(float.PositiveInfinity, _friend4AttackRate, () =>
                         {
                             if (_friendSlot_4 != null)
                                 Singleton<EnemiesController>.Instance.TakeDamage(BigInteger.Multiply(_friend4AttackRate,Singleton<ProgressionController>.Instance.Friend4Damage));
@@ -313,12 +318,16 @@ namespace com.RalleVel.RabbitsVsMutants
         }
 
         /// <summary>
-        /// Empties every slot and sets each level back to 1, but keeps unlocks and treasure flags.
+        /// Empties every slot, removing its ally and stopping its attack timer, and sets each level
+        /// back to 1, but keeps unlocks and treasure flags.
         /// </summary>
         public void Reset()
         {
             foreach (var friendState in _friendsState)
             {
+                // A placed ally is its own object; an unplaced one holds the prefab, which stays.
+                if (friendState.Value.Slot > 0)
+                    Destroy(friendState.Value.Friend.gameObject);
                 friendState.Value.Friend = null;
                 friendState.Value.Slot = 0;
                 friendState.Value.Level = 1;
@@ -327,6 +336,10 @@ namespace com.RalleVel.RabbitsVsMutants
             _friendSlot_2 = null;
             _friendSlot_3 = null;
             _friendSlot_4 = null;
+            Timing.KillCoroutines(_friendAttack_1);
+            Timing.KillCoroutines(_friendAttack_2);
+            Timing.KillCoroutines(_friendAttack_3);
+            Timing.KillCoroutines(_friendAttack_4);
         }
 
         /// <summary>
