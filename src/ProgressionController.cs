@@ -740,23 +740,12 @@ namespace com.RalleVel.RabbitsVsMutants
         #endregion
 
         /// <summary>
-        /// After the first call, the current damage is taken from the previous next-level value
-        /// instead of being computed again. This assumes the level rose by exactly one since the
-        /// last call. A jump of several levels, a level decrease or a change of the tap treasure
-        /// multiplier leaves the current damage one step behind until the next call.
+        /// The current damage is computed for the current level and tap treasure multiplier on
+        /// every call, so a jump of several levels or a new multiplier is shown at once.
         /// </summary>
         private void SetTapDamage()
         {
-            if (_nextLevelTapDamage != null)
-            {
-                _tapDamage = _nextLevelTapDamage;
-            }
-            else
-            {
-				// First call only: there is no cached next-level value yet, so the current level
-				// is computed directly.
-				_tapDamage = TreasuresController.Instance.TapDamageMultiplicator * _tapDamageEquation.Calc(PlayerController.Instance.Level);
-            }
+			_tapDamage = TreasuresController.Instance.TapDamageMultiplicator * _tapDamageEquation.Calc(PlayerController.Instance.Level);
 
 			// The treasure multiplier is applied to both the current and the next-level value, so
 			// the preview shown to the player includes it.
@@ -772,30 +761,20 @@ namespace com.RalleVel.RabbitsVsMutants
         }
 
         /// <summary>
-        /// Same caching scheme as tap damage, keyed on the helper level in slot 1. It assumes each
-        /// change event for this slot is a level up of exactly one.
+        /// Same scheme as tap damage, for the helper level in slot 1.
         /// </summary>
         private void SetFriend1Damage()
         {
             if (FriendsController.Instance.FriendSlot_1 != null)
             {
 
-                if (_friend1NextLevelDamage != null)
-                {
-                    _friend1Damage = _friend1NextLevelDamage;
-                }
-                else
-                {
-                    _friend1Damage = TreasuresController.Instance.Friend1DamageMultiplicator * _friend1DamageEquation.Calc(FriendsController.Instance.FriendSlot_1.Level);
-                }
+                _friend1Damage = TreasuresController.Instance.Friend1DamageMultiplicator * _friend1DamageEquation.Calc(FriendsController.Instance.FriendSlot_1.Level);
 
                 _friend1NextLevelDamage = TreasuresController.Instance.Friend1DamageMultiplicator * _friend1DamageEquation.Calc(FriendsController.Instance.FriendSlot_1.Level + 1);
             }
             else
             {
-				// An empty slot deals no damage. The cached next-level value is kept, so if a
-				// helper is later put in this slot, its first current damage is taken from that
-				// old value.
+				// An empty slot deals no damage.
 				_friend1Damage = 0;
             }
         }
@@ -804,14 +783,7 @@ namespace com.RalleVel.RabbitsVsMutants
         {
             if (FriendsController.Instance.FriendSlot_2 != null)
             {
-                if (_friend2NextLevelDamage != null)
-                {
-                    _friend2Damage = _friend2NextLevelDamage;
-                }
-                else
-                {
-                    _friend2Damage = TreasuresController.Instance.Friend2DamageMultiplicator * _friend2DamageEquation.Calc(FriendsController.Instance.FriendSlot_2.Level);
-                }
+                _friend2Damage = TreasuresController.Instance.Friend2DamageMultiplicator * _friend2DamageEquation.Calc(FriendsController.Instance.FriendSlot_2.Level);
 
                 _friend2NextLevelDamage = TreasuresController.Instance.Friend2DamageMultiplicator * _friend2DamageEquation.Calc(FriendsController.Instance.FriendSlot_2.Level + 1);
             }
@@ -825,14 +797,7 @@ namespace com.RalleVel.RabbitsVsMutants
         {
             if (FriendsController.Instance.FriendSlot_3 != null)
             {
-                if (_friend3NextLevelDamage != null)
-                {
-                    _friend3Damage = _friend3NextLevelDamage;
-                }
-                else
-                {
-					_friend3Damage = TreasuresController.Instance.Friend3DamageMultiplicator * _friend3DamageEquation.Calc(FriendsController.Instance.FriendSlot_3.Level);
-                }
+                _friend3Damage = TreasuresController.Instance.Friend3DamageMultiplicator * _friend3DamageEquation.Calc(FriendsController.Instance.FriendSlot_3.Level);
 
 				_friend3NextLevelDamage = TreasuresController.Instance.Friend3DamageMultiplicator * _friend3DamageEquation.Calc(FriendsController.Instance.FriendSlot_3.Level + 1);
             }
@@ -846,14 +811,7 @@ namespace com.RalleVel.RabbitsVsMutants
         {
             if (FriendsController.Instance.FriendSlot_4 != null)
             {
-                if (_friend4NextLevelDamage != null)
-                {
-                    _friend4Damage = _friend4NextLevelDamage;
-                }
-                else
-                {
-                    _friend4Damage = TreasuresController.Instance.Friend4DamageMultiplicator * _friend4DamageEquation.Calc(FriendsController.Instance.FriendSlot_4.Level);
-                }
+                _friend4Damage = TreasuresController.Instance.Friend4DamageMultiplicator * _friend4DamageEquation.Calc(FriendsController.Instance.FriendSlot_4.Level);
 
                 _friend4NextLevelDamage = TreasuresController.Instance.Friend4DamageMultiplicator * _friend4DamageEquation.Calc(FriendsController.Instance.FriendSlot_4.Level + 1);
             }
@@ -966,7 +924,8 @@ namespace com.RalleVel.RabbitsVsMutants
 
         /// <summary>
         /// For the current stage this returns the cached value and skips the calculation. Any other
-        /// stage is computed on demand from the enemy reward curve.
+        /// stage is computed on demand from the enemy reward curve and the same money treasure
+        /// multiplier.
         /// </summary>
         public BigInteger GetMissionBaseMoneyReward(uint level)
         {
@@ -976,7 +935,7 @@ namespace com.RalleVel.RabbitsVsMutants
             }
             else
             {
-                return _enemiesRewardEquation.Calc(level);
+                return TreasuresController.Instance.MoneyRewardMultiplicator * _enemiesRewardEquation.Calc(level);
             }
         }
 

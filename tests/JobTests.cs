@@ -227,6 +227,7 @@ namespace Tests
             Assert.Contains("[Analytics] Reset 1", reset);
             Assert.Contains("[Continue]", reset);
             Assert.Contains("TreasureInfo: <b>", reset);
+            Assert.DoesNotContain("Archer Bunny(Clone)", reset);
             Assert.True(File.Exists(game.Data + PersistanceManager.FILENAME));
             var restarted = game.Run("click Continue", "wait 1", "look");
             Assert.Contains("CurrentLevel: 1" + NL, restarted);
@@ -234,6 +235,12 @@ namespace Tests
             Assert.DoesNotContain("Archer Bunny(Clone)", restarted);
             var bought = game.Run("click Upgrades", "wait 1", "click BuyHelper", "wait 1", "click Helper", "click Buy", "wait 1", "look");
             Assert.Contains("Dps: 4", bought);
+            // The helper's treasure adds half the tap damage and half the money, from the next upgrade
+            // and the next start on.
+            Assert.Contains("TapDamage: 6", game.Run("click UpgradeTap", "wait 1", "look"));
+            game.Run("pause");
+            using var next = new Session(game.Data);
+            Assert.Contains("MissionReward: 270", next.Run("wait 1", "click Missions", "wait 1", "look"));
         }
 
         [Fact]
