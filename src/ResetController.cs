@@ -75,8 +75,8 @@ namespace com.RalleVel.RabbitsVsMutants
         public void Initialize()
         {
             _totalResets = GlobalSingleton<PersistanceManager>.Instance.CurrentSaveData.TotalResets;
-            // If the reset level is already reached the level listener is never added; otherwise
-            // it waits and unsubscribes once the level is reached.
+            // If the reset level is already reached the level listener is added only after a
+            // reset; otherwise it waits and unsubscribes once the level is reached.
             if (CombatController.Instance.CurrentLevel >= _resetLevel)
             {
                 CanReset = true;
@@ -135,10 +135,10 @@ namespace com.RalleVel.RabbitsVsMutants
                 // complete new state.
                 GlobalSingleton<PersistanceManager>.Instance.SaveData();
                 
-                // Reset is locked until the level threshold is reached again, but the level
-                // listener was removed in Initialize or on the first unlock and is not added back
-                // here.
+                // Reset is locked until the level threshold is reached again, so the level
+                // listener is added back.
                 CanReset = false;
+                CombatController.Instance.OnCurrentLevelChange += CombatController_OnCurrentLevelChange;
                 
                 return true;
             }

@@ -242,9 +242,9 @@ namespace com.RalleVel.RabbitsVsMutants
             {
                 return null;
             }
-            // With one missing slot left this draw completes the collection, so the achievement
-            // unlocks now.
-            if (potentialTreasures == 1)
+            // With one missing slot left and no friend locked, this draw completes the collection,
+            // so the achievement unlocks now.
+            if (potentialTreasures == 1 && !lockedFriends)
             {
                 SA.Common.Pattern.Singleton<UM_GameServiceManager>.Instance.UnlockAchievement("achievement_gotta_cach_em_all");
             }
