@@ -46,7 +46,7 @@ namespace Tests
             Assert.Equal(new BigInteger(100), equation.Calc(1000));
         }
 
-        class Counter : ITickable
+        class Counter : ITickable, IFixedTickable, ILateTickable
         {
             public int Ticks;
             public System.Action OnTick;
@@ -55,6 +55,8 @@ namespace Tests
                 Ticks++;
                 OnTick?.Invoke();
             }
+            public void FixedTick(float realDeltaTime) => Tick(realDeltaTime);
+            public void LateTick(float realDeltaTime) => Tick(realDeltaTime);
         }
 
         [Fact]
@@ -85,19 +87,28 @@ namespace Tests
         }
 
         [Fact]
-        public void UpdateManagerKeepsTickingTheOthersWhenOneRemovesItselfInItsTick()
+        public void UpdateManagersKeepTickingTheOthersWhenOneRemovesItselfInItsTick()
         {
             Engine.Reset();
-            var manager = new GameObject("UpdateManager").AddComponent<UpdateManager>();
-            var leaving = new Counter();
-            var staying = new Counter();
-            leaving.OnTick = () => manager.Remove(leaving);
-            manager.Add(leaving);
-            manager.Add(staying);
+            var managers = new GameObject("UpdateManagers");
+            var update = managers.AddComponent<UpdateManager>();
+            var fixedUpdate = managers.AddComponent<FixedUpdateManager>();
+            var lateUpdate = managers.AddComponent<LateUpdateManager>();
+            var leaving = new[] { new Counter(), new Counter(), new Counter() };
+            var staying = new[] { new Counter(), new Counter(), new Counter() };
+            leaving[0].OnTick = () => update.Remove(leaving[0]);
+            leaving[1].OnTick = () => fixedUpdate.Remove(leaving[1]);
+            leaving[2].OnTick = () => lateUpdate.Remove(leaving[2]);
+            update.Add(leaving[0]);
+            update.Add(staying[0]);
+            fixedUpdate.Add(leaving[1]);
+            fixedUpdate.Add(staying[1]);
+            lateUpdate.Add(leaving[2]);
+            lateUpdate.Add(staying[2]);
             Engine.RunFrame(0.1f);
             Engine.RunFrame(0.1f);
-            Assert.Equal(1, leaving.Ticks);
-            Assert.Equal(2, staying.Ticks);
+            Assert.All(leaving, counter => Assert.Equal(1, counter.Ticks));
+            Assert.All(staying, counter => Assert.Equal(2, counter.Ticks));
         }
 
         [Fact]

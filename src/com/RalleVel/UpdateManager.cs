@@ -48,7 +48,9 @@ namespace com.RalleVel {
             _lastUpdateDateTime = DateTime.Now;
 
             List<IFixedTickable> delete = new List<IFixedTickable>();
-            foreach (IFixedTickable item in _componentsList) {
+            // By index: a Remove during a tick nulls a slot, which would end a foreach.
+            for (int i = 0; i < _componentsList.Count; i++) {
+                IFixedTickable item = _componentsList[i];
                 if (item != null) {
                     item.FixedTick(realDeltaTime);
                 } else {
@@ -100,7 +102,9 @@ namespace com.RalleVel {
             _lastUpdateDateTime = DateTime.Now;
 
             List<ILateTickable> delete = new List<ILateTickable>();
-            foreach (ILateTickable item in _componentsList) {
+            // By index: a Remove during a tick nulls a slot, which would end a foreach.
+            for (int i = 0; i < _componentsList.Count; i++) {
+                ILateTickable item = _componentsList[i];
                 if (item != null) {
                     item.LateTick(realDeltaTime);
                 } else {
