@@ -114,10 +114,11 @@ namespace com.RalleVel.RabbitsVsMutants
                 var bf = new BinaryFormatter();
                 var ms = new MemoryStream();
                 bf.Serialize(ms, CurrentSaveData);
-                FileStream file = File.Open(string.Format("{0}{1}", Application.persistentDataPath, FILENAME), FileMode.OpenOrCreate, FileAccess.Write);
-                byte[] content = ms.GetBuffer();
-                file.Write(content, 0, content.Length);
-                file.Close();
+                using (FileStream file = File.Open(string.Format("{0}{1}", Application.persistentDataPath, FILENAME), FileMode.Create, FileAccess.Write))
+                {
+                    byte[] content = ms.GetBuffer();
+                    file.Write(content, 0, (int)ms.Length);
+                }
             }
 
             // Ignore Decoder error
