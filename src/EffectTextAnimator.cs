@@ -30,7 +30,7 @@ namespace com.RalleVel.RabbitsVsMutants
 
             // The object is released when the move animation ends; the text and alpha animations
             // should not outlast it.
-            Timing.CallDelayed((float)_spawnMoveAnimation.Duration, () =>
+            Timing.CallDelayed(_spawnMoveAnimation.Duration, () =>
             {
                 gameObject.SetActive(false);
             });

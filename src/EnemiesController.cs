@@ -22,9 +22,9 @@ namespace com.RalleVel.RabbitsVsMutants
             {
                 // Damage past zero clamps the life to exactly 0, so the event change never goes
                 // below the remaining life.
-                if(value <= new BigInteger(0))
+                if(value <= 0)
                 {
-                    value -= (value - 0);
+                    value = 0;
                 }
                 if (_currentLife != value)
                 {

@@ -103,7 +103,7 @@ namespace com.RalleVel.RabbitsVsMutants
             }
 
             // Waits for the easing animation to finish before hiding the visuals.
-            Timing.CallDelayed((float)_skeletonAnimation.Duration, () =>
+            Timing.CallDelayed(_skeletonAnimation.Duration, () =>
             {
                 _animator.SetTrigger("playSpawn");
 

@@ -157,11 +157,11 @@ namespace com.RalleVel.RabbitsVsMutants
             {
                 if (_friendSlot_1 == null)
                 {
-                    if (Singleton<PlayerController>.Instance.Money >= (BigInteger)Singleton<ProgressionController>.Instance.Friend1Price)
+                    if (Singleton<PlayerController>.Instance.Money >= Singleton<ProgressionController>.Instance.Friend1Price)
                     {
                         // The money is taken before the ally is placed, so every handler below
                         // already sees the lower balance.
-                        Singleton<PlayerController>.Instance.SubstractMoney((BigInteger)Singleton<ProgressionController>.Instance.Friend1Price);
+                        Singleton<PlayerController>.Instance.SubstractMoney(Singleton<ProgressionController>.Instance.Friend1Price);
                         _friendSlot_1 = _friendsState[friendPrefab];
                         _friendSlot_1.Friend = Instantiate(friendPrefab, _slot_1.position, _slot_1.rotation);
                         _friendSlot_1.Slot = 1;
@@ -181,9 +181,9 @@ namespace com.RalleVel.RabbitsVsMutants
                 }
                 else if (_friendSlot_2 == null)
                 {
-                    if (Singleton<PlayerController>.Instance.Money >= (BigInteger)Singleton<ProgressionController>.Instance.Friend2Price)
+                    if (Singleton<PlayerController>.Instance.Money >= Singleton<ProgressionController>.Instance.Friend2Price)
                     {
-                        Singleton<PlayerController>.Instance.SubstractMoney((BigInteger)Singleton<ProgressionController>.Instance.Friend2Price);
+                        Singleton<PlayerController>.Instance.SubstractMoney(Singleton<ProgressionController>.Instance.Friend2Price);
                         _friendSlot_2 = _friendsState[friendPrefab];
                         _friendSlot_2.Friend = Instantiate(friendPrefab, _slot_2.position, _slot_2.rotation);
                         _friendSlot_2.Slot = 2;
@@ -203,9 +203,9 @@ namespace com.RalleVel.RabbitsVsMutants
                 }
                 else if (_friendSlot_3 == null)
                 {
-                    if (Singleton<PlayerController>.Instance.Money >= (BigInteger)Singleton<ProgressionController>.Instance.Friend3Price)
+                    if (Singleton<PlayerController>.Instance.Money >= Singleton<ProgressionController>.Instance.Friend3Price)
                     {
-                        Singleton<PlayerController>.Instance.SubstractMoney((BigInteger)Singleton<ProgressionController>.Instance.Friend3Price);
+                        Singleton<PlayerController>.Instance.SubstractMoney(Singleton<ProgressionController>.Instance.Friend3Price);
                         _friendSlot_3 = _friendsState[friendPrefab];
                         _friendSlot_3.Friend = Instantiate(friendPrefab, _slot_3.position, _slot_3.rotation);
                         _friendSlot_3.Slot = 3;
@@ -224,9 +224,9 @@ namespace com.RalleVel.RabbitsVsMutants
                 }
                 else if (_friendSlot_4 == null)
                 {
-                    if (Singleton<PlayerController>.Instance.Money >= (BigInteger)Singleton<ProgressionController>.Instance.Friend4Price)
+                    if (Singleton<PlayerController>.Instance.Money >= Singleton<ProgressionController>.Instance.Friend4Price)
                     {
-                        Singleton<PlayerController>.Instance.SubstractMoney((BigInteger)Singleton<ProgressionController>.Instance.Friend4Price);
+                        Singleton<PlayerController>.Instance.SubstractMoney(Singleton<ProgressionController>.Instance.Friend4Price);
                         _friendSlot_4 = _friendsState[friendPrefab];
                         _friendSlot_4.Friend = Instantiate(friendPrefab, _slot_4.position, _slot_4.rotation);
                         _friendSlot_4.Slot = 4;

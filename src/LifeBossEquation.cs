@@ -17,7 +17,7 @@ namespace com.RalleVel.RabbitsVsMutants {
         /// truncation.
         /// </summary>
         public BigInteger Calc(BigInteger level) {
-            return (BigInteger)this._base * (level - 1 + BigInteger.Pow(this._power, level - 1)) * (BigInteger)this._multiplier;
+            return (BigInteger)this._base * (level - 1 + BigInteger.Pow(this._power, level - 1)) * this._multiplier;
         }
     }
 }

@@ -14,20 +14,20 @@ namespace com.RalleVel.RabbitsVsMutants {
         /// 1 and level 10 uses key 10.
         /// </summary>
         public BigInteger Calc(BigInteger level) {
-            IEquation iEquation = null;
+            IEquation equation = null;
             foreach(KeyValuePair<int, IEquation> keyValuePair in this._levelEquations) {
                 // SortedList iterates keys in ascending order, so the first larger key ends the
                 // search.
-                if((BigInteger)keyValuePair.Key > level) {
+                if(keyValuePair.Key > level) {
                     break;
                 }
-                iEquation = keyValuePair.Value as IEquation;
+                equation = keyValuePair.Value;
             }
             // A level below every key, or an empty list, yields zero.
-            if(iEquation == null) {
+            if(equation == null) {
                 return BigInteger.Zero;
             }
-            return iEquation.Calc(level);
+            return equation.Calc(level);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace com.RalleVel.RabbitsVsMutants {
         /// - 1.
         /// </summary>
         public BigInteger Calc(BigInteger level) {
-            return (BigInteger)this._base + BigInteger.Pow((BigInteger)this._power, level);
+            return this._base + BigInteger.Pow((BigInteger)this._power, level);
         }
     }
 }
