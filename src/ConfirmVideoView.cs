@@ -263,7 +263,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(_rewardReason, "Ad closed");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(_rewardReason, AnalyticsController.AD_CANCELED_CLOSED);
         }
 
         private void GoogleMobileAd_OnRewardedVideoAdLeftApplication()
@@ -272,7 +272,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(_rewardReason, "Application left");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(_rewardReason, AnalyticsController.AD_CANCELED_APP_LEFT);
         }
 
         private void GoogleMobileAd_OnRewarded(string itemId, int quantity)

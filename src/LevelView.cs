@@ -149,7 +149,7 @@ namespace com.RalleVel.RabbitsVsMutants
             }
             // Wave 10 is the boss wave: the escape button and the timer show, and the fight button
             // is hidden.
-            if (Singleton<CombatController>.Instance.CurrentWave == 10)
+            if (Singleton<CombatController>.Instance.CurrentWave == CombatController.LEVEL_WAVES)
             {
                 _fightBossButton.gameObject.SetActive(false);
                 _escapeFromBossButton.gameObject.SetActive(true);

@@ -144,7 +144,7 @@ namespace com.RalleVel.RabbitsVsMutants
                                                                   _screenBottomText,
                                                                   offlineMaxReward,
                                                                   PlayerController.MoneyChangeReason.OfflineDuplicateReward,
-                                                                  "Offline Money x2",
+                                                                  AnalyticsController.AD_REWARD_OFFLINE_MONEY_X2,
                                                                   _screenConfirmButtomText,
                                                                   _screenCancelButtomText,
                                                                   maxReward: offlineReward,

@@ -158,7 +158,7 @@ namespace com.RalleVel.RabbitsVsMutants
             }
 
             CurrentSaveData.CombatLevel = Singleton<CombatController>.Instance.CurrentLevel;
-            CurrentSaveData.CombatWave = Singleton<CombatController>.Instance.CurrentWave == 10 ?
+            CurrentSaveData.CombatWave = Singleton<CombatController>.Instance.CurrentWave == CombatController.LEVEL_WAVES ?
                                          (byte)(Singleton<CombatController>.Instance.CurrentWave - 1) : Singleton<CombatController>.Instance.CurrentWave;
             CurrentSaveData.BestCombatLevel = Singleton<CombatController>.Instance.BestLevel;
 

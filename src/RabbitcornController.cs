@@ -187,7 +187,7 @@ namespace com.RalleVel.RabbitsVsMutants
                     if (UnityEngine.Random.value < _adverChances)
                     {
                         BigInteger reward = BigInteger.Multiply(_adverMoneyMultiplier, ProgressionController.Instance.EnemiesReward);
-                        ConfirmVideoView.Instance.Show(_screenTitle, _screenUpperText, _screenBottomText, reward, PlayerController.MoneyChangeReason.AdverRabbitcorn, "Rabbitcorn", _screenConfirmButtomText, _screenCancelButtomText, _rabbitcornSprite);
+                        ConfirmVideoView.Instance.Show(_screenTitle, _screenUpperText, _screenBottomText, reward, PlayerController.MoneyChangeReason.AdverRabbitcorn, AnalyticsController.AD_REWARD_RABBITCORN, _screenConfirmButtomText, _screenCancelButtomText, _rabbitcornSprite);
                     }
                     else
                     {

@@ -425,7 +425,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoStarted -= GoogleMobileAd_OnRewardedVideoStarted_AutoTap;
             GoogleMobileAd.OnRewardedVideoAdFailedToLoad -= GoogleMobileAd_OnRewardedVideoAdFailedToLoad_AutoTap;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverStart("Autotap");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverStart(AnalyticsController.AD_REWARD_AUTOTAP);
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_AutoTap;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_AutoTap;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverLoadFailed("Autotap", errorCode);
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverLoadFailed(AnalyticsController.AD_REWARD_AUTOTAP, errorCode);
         }
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_AutoTap;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_AutoTap;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled("Autotap", "Ad closed");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(AnalyticsController.AD_REWARD_AUTOTAP, AnalyticsController.AD_CANCELED_CLOSED);
         }
 
         private void GoogleMobileAd_OnRewardedVideoAdLeftApplication_AutoTap()
@@ -461,7 +461,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_AutoTap;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_AutoTap;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled("Autotap", "Application left");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(AnalyticsController.AD_REWARD_AUTOTAP, AnalyticsController.AD_CANCELED_APP_LEFT);
         }
 
         /// <summary>
@@ -474,7 +474,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_AutoTap;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_AutoTap;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverWatched("Autotap");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverWatched(AnalyticsController.AD_REWARD_AUTOTAP);
 
             PowerUpsController.Instance.BeginAutoTap();
         }
@@ -499,7 +499,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoStarted -= GoogleMobileAd_OnRewardedVideoStarted_MoneyMultiply;
             GoogleMobileAd.OnRewardedVideoAdFailedToLoad -= GoogleMobileAd_OnRewardedVideoAdFailedToLoad_MoneyMultiply;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverStart("Enemies Money Multiply");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverStart(AnalyticsController.AD_REWARD_ENEMY_MONEY_MULTIPLY);
         }
 
         private void GoogleMobileAd_OnRewardedVideoAdFailedToLoad_MoneyMultiply(int errorCode)
@@ -510,7 +510,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_MoneyMultiply;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_MoneyMultiply;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverLoadFailed("Enemies Money Multiply", errorCode);
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverLoadFailed(AnalyticsController.AD_REWARD_ENEMY_MONEY_MULTIPLY, errorCode);
         }
 
         private void GoogleMobileAd_OnRewardedVideoAdClosed_MoneyMultiply()
@@ -519,7 +519,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_MoneyMultiply;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_MoneyMultiply;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled("Enemies Money Multiply", "Ad closed");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(AnalyticsController.AD_REWARD_ENEMY_MONEY_MULTIPLY, AnalyticsController.AD_CANCELED_CLOSED);
         }
 
         private void GoogleMobileAd_OnRewardedVideoAdLeftApplication_MoneyMultiply()
@@ -528,7 +528,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_MoneyMultiply;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_MoneyMultiply;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled("Enemies Money Multiply", "Application left");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverCanceled(AnalyticsController.AD_REWARD_ENEMY_MONEY_MULTIPLY, AnalyticsController.AD_CANCELED_APP_LEFT);
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace com.RalleVel.RabbitsVsMutants
             GoogleMobileAd.OnRewardedVideoAdClosed -= GoogleMobileAd_OnRewardedVideoAdClosed_MoneyMultiply;
             GoogleMobileAd.OnRewardedVideoAdLeftApplication -= GoogleMobileAd_OnRewardedVideoAdLeftApplication_MoneyMultiply;
 
-            GlobalSingleton<AnalyticsController>.Instance.SendAdverWatched("Enemies Money Multiply");
+            GlobalSingleton<AnalyticsController>.Instance.SendAdverWatched(AnalyticsController.AD_REWARD_ENEMY_MONEY_MULTIPLY);
 
             PowerUpsController.Instance.BeginMoneyMultiply();
         }
