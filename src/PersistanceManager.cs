@@ -72,15 +72,14 @@ namespace com.RalleVel.RabbitsVsMutants
             {
                 try
                 {
-                    var Bf = new BinaryFormatter();
+                    var bf = new BinaryFormatter();
                     using (FileStream file = File.Open(filePath, FileMode.Open))
                     {
-                        saveFile = (SaveData)Bf.Deserialize(file);
+                        saveFile = (SaveData)bf.Deserialize(file);
                     }
 
                     if (saveFile == null)
                     {
-                        filePath = string.Format("{0}{1}", Application.persistentDataPath, FILENAME);
                         _curentSaveData = null;
                         return false;
                     }

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace com.RalleVel.RabbitsVsMutants
 {
 	/// <summary>
-	/// Serializable so that Unity's JsonUtility-style serializer can store every [SerializeField]
-	/// field; properties here add no validation, so any value written is persisted as is.
+	/// Serializable so that PersistanceManager's BinaryFormatter can store every field;
+	/// properties here add no validation, so any value written is persisted as is.
 	/// </summary>
 	[System.Serializable]
 	public class SaveData
