@@ -88,11 +88,11 @@ namespace com.RalleVel.RabbitsVsMutants
 
         public void Reset()
         {
-            bool noUnlockableFriends;
+            bool lockedFriends;
 
             // Nothing in the panel changes when the reset fails. _treasure is written through the
             // out parameter either way.
-            if (ResetController.Instance.Reset(out _treasure, out noUnlockableFriends))
+            if (ResetController.Instance.Reset(out _treasure, out lockedFriends))
             {
                 // Once the reset has happened, only Continue is offered: the run cannot be closed
                 // or reset again from this popup.
@@ -120,8 +120,8 @@ namespace com.RalleVel.RabbitsVsMutants
                 {
                     AudioController.Instance.PlayOpenButtonSound();
 
-                    // A null treasure has two causes, told apart by noUnlockableFriends.
-                    if (noUnlockableFriends)
+                    // A null treasure has two causes, told apart by lockedFriends.
+                    if (lockedFriends)
                     {
                         _treasureInfoText.text = string.Format("<b>No treasure earned!</b>\nYou must unlock new bunnies!");
                     }

@@ -39,7 +39,7 @@ namespace com.RalleVel.RabbitsVsMutants
             }
         }
 
-        #region EffectTapMoney
+        #region EffectTextMoney
 
         /// <summary>
         /// Only purchases show a floating money text; other reasons do nothing here.
@@ -57,7 +57,7 @@ namespace com.RalleVel.RabbitsVsMutants
              }
         }
 
-        #endregion EffectTapMoney
+        #endregion EffectTextMoney
 
         #region Effects
 

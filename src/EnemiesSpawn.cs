@@ -37,13 +37,13 @@ namespace com.RalleVel.RabbitsVsMutants
             }
             else
             {
-                GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded += ScenesManager_OnSceneLoader;
+                GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded += ScenesManager_OnSceneLoaded;
             }
         }
 
-        private void ScenesManager_OnSceneLoader(ScenesManager.Scene scene)
+        private void ScenesManager_OnSceneLoaded(ScenesManager.Scene scene)
         {
-            GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded -= ScenesManager_OnSceneLoader;
+            GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded -= ScenesManager_OnSceneLoaded;
             Initialize();
         }
 

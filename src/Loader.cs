@@ -16,14 +16,14 @@ namespace com.RalleVel.RabbitsVsMutants
             }
             else
             {
-                GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded += ScenesManager_OnSceneLoader;
+                GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded += ScenesManager_OnSceneLoaded;
             }
         }
 
-        void ScenesManager_OnSceneLoader(ScenesManager.Scene scene)
+        void ScenesManager_OnSceneLoaded(ScenesManager.Scene scene)
         {
             // Unsubscribes at once so a later scene load does not run Load again.
-            GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded -= ScenesManager_OnSceneLoader;
+            GlobalSingleton<ScenesManager>.Instance.OnSceneLoaded -= ScenesManager_OnSceneLoaded;
             Load();
         }
 

@@ -100,59 +100,59 @@ namespace com.RalleVel.RabbitsVsMutants
             var progressionController = Singleton<ProgressionController>.Instance;
             int timeSinceLastUpdateSeconds = (int)GlobalSingleton<PersistanceManager>.Instance.CurrentSaveData.GetTimeSinceLastUpdate();
 
-            BigInteger maxTimeTap = BigInteger.Multiply(_maxOfflineProgressionTime,
-                                                        progressionController.Friend1Damage + progressionController.Friend2Damage + progressionController.Friend3Damage + progressionController.Friend4Damage);
-            BigInteger tapsPerformed;
+            BigInteger maxOfflineDamage = BigInteger.Multiply(_maxOfflineProgressionTime,
+                                                              progressionController.Friend1Damage + progressionController.Friend2Damage + progressionController.Friend3Damage + progressionController.Friend4Damage);
+            BigInteger offlineDamage;
 
             if (timeSinceLastUpdateSeconds >= _maxOfflineProgressionTime)
             {
-                tapsPerformed = maxTimeTap;
+                offlineDamage = maxOfflineDamage;
             }
             else
             {
-                tapsPerformed = BigInteger.Multiply(GlobalSingleton<PersistanceManager>.Instance.CurrentSaveData.GetTimeSinceLastUpdate(),
+                offlineDamage = BigInteger.Multiply(GlobalSingleton<PersistanceManager>.Instance.CurrentSaveData.GetTimeSinceLastUpdate(),
                                                     progressionController.Friend1Damage + progressionController.Friend2Damage + progressionController.Friend3Damage + progressionController.Friend4Damage);
             }
 
-            if (tapsPerformed > 0)
+            if (offlineDamage > 0)
             {
-                BigInteger killedEnemies = tapsPerformed / Singleton<ProgressionController>.Instance.EnemiesLife;
+                BigInteger killedEnemies = offlineDamage / Singleton<ProgressionController>.Instance.EnemiesLife;
 
                 if (killedEnemies > 0)
                 {
-                    BigInteger offlineMaxReward = BigInteger.Multiply(progressionController.OfflineMoneyMultiplier,
-                                                                     killedEnemies * progressionController.EnemiesReward);
+                    BigInteger offlineReward = BigInteger.Multiply(progressionController.OfflineMoneyMultiplier,
+                                                                  killedEnemies * progressionController.EnemiesReward);
 
 
-                    BigInteger offlineReward = new BigInteger();
+                    BigInteger offlineMaxReward = new BigInteger();
 
                     if (timeSinceLastUpdateSeconds >= _maxOfflineProgressionTime)
                     {
-                        offlineReward = offlineMaxReward;
+                        offlineMaxReward = offlineReward;
                     }
                     else
                     {
-                        BigInteger killedMaxEnemies = maxTimeTap / Singleton<ProgressionController>.Instance.EnemiesLife;
-                        offlineReward = BigInteger.Multiply(progressionController.OfflineMoneyMultiplier,
-                                                            killedMaxEnemies * progressionController.EnemiesReward);
+                        BigInteger killedMaxEnemies = maxOfflineDamage / Singleton<ProgressionController>.Instance.EnemiesLife;
+                        offlineMaxReward = BigInteger.Multiply(progressionController.OfflineMoneyMultiplier,
+                                                               killedMaxEnemies * progressionController.EnemiesReward);
                     }
 
-                    if (offlineMaxReward > 0)
+                    if (offlineReward > 0)
                     {
                         Singleton<ConfirmVideoView>.Instance.Show(_screenTitle,
                                                                   _screenUpperText,
                                                                   _screenBottomText,
-                                                                  offlineMaxReward,
+                                                                  offlineReward,
                                                                   PlayerController.MoneyChangeReason.OfflineDuplicateReward,
                                                                   AnalyticsController.AD_REWARD_OFFLINE_MONEY_X2,
                                                                   _screenConfirmButtomText,
                                                                   _screenCancelButtomText,
-                                                                  maxReward: offlineReward,
+                                                                  maxReward: offlineMaxReward,
                                                                   maxRewardInfo: string.Format("Time offline: {0} (max: {1})",
                                                                                                UIHelper.FormatTime(timeSinceLastUpdateSeconds, false),
                                                                                                UIHelper.FormatTime(_maxOfflineProgressionTime, false)));
 
-                        Singleton<PlayerController>.Instance.AddMoney(offlineMaxReward, PlayerController.MoneyChangeReason.OfflineReward);
+                        Singleton<PlayerController>.Instance.AddMoney(offlineReward, PlayerController.MoneyChangeReason.OfflineReward);
                     }
                 }
             }

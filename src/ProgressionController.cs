@@ -706,23 +706,23 @@ namespace com.RalleVel.RabbitsVsMutants
 		/// </summary>
 		private void SetEquationsBosses()
 		{
-			SortedList<int, IEquation> enemiesLifeEquation = new SortedList<int, IEquation>();
+			SortedList<int, IEquation> bossLifeEquation = new SortedList<int, IEquation>();
 
-			enemiesLifeEquation.Add(_interval0, new LifeBossEquation(_lifeEnemiesBase0, _lifeEnemiesPower0, _lifeMultiplierBosses));
-            enemiesLifeEquation.Add(_interval1, new LifeBossEquation(_lifeEnemiesBase1, _lifeEnemiesPower1, _lifeMultiplierBosses));
-            enemiesLifeEquation.Add(_interval2, new LifeBossEquation(_lifeEnemiesBase2, _lifeEnemiesPower2, _lifeMultiplierBosses));
-            enemiesLifeEquation.Add(_interval3, new LifeBossEquation(_lifeEnemiesBase3, _lifeEnemiesPower3, _lifeMultiplierBosses));
+			bossLifeEquation.Add(_interval0, new LifeBossEquation(_lifeEnemiesBase0, _lifeEnemiesPower0, _lifeMultiplierBosses));
+            bossLifeEquation.Add(_interval1, new LifeBossEquation(_lifeEnemiesBase1, _lifeEnemiesPower1, _lifeMultiplierBosses));
+            bossLifeEquation.Add(_interval2, new LifeBossEquation(_lifeEnemiesBase2, _lifeEnemiesPower2, _lifeMultiplierBosses));
+            bossLifeEquation.Add(_interval3, new LifeBossEquation(_lifeEnemiesBase3, _lifeEnemiesPower3, _lifeMultiplierBosses));
 
-            _bossLifeEquation = new MultipleEquation(enemiesLifeEquation);
+            _bossLifeEquation = new MultipleEquation(bossLifeEquation);
 
-			SortedList<int, IEquation> enemiesRewardEquation = new SortedList<int, IEquation>();
+			SortedList<int, IEquation> bossRewardEquation = new SortedList<int, IEquation>();
 
-			enemiesRewardEquation.Add(_interval0, new GoldBossEquation(_goldEnemiesBase0, _goldEnemiesPower0, _goldEnemiesDivider0, _goldMultiplierBosses));
-            enemiesRewardEquation.Add(_interval1, new GoldBossEquation(_goldEnemiesBase1, _goldEnemiesPower1, _goldEnemiesDivider1, _goldMultiplierBosses));
-            enemiesRewardEquation.Add(_interval2, new GoldBossEquation(_goldEnemiesBase2, _goldEnemiesPower2, _goldEnemiesDivider2, _goldMultiplierBosses));
-            enemiesRewardEquation.Add(_interval3, new GoldBossEquation(_goldEnemiesBase3, _goldEnemiesPower3, _goldEnemiesDivider3, _goldMultiplierBosses));
+			bossRewardEquation.Add(_interval0, new GoldBossEquation(_goldEnemiesBase0, _goldEnemiesPower0, _goldEnemiesDivider0, _goldMultiplierBosses));
+            bossRewardEquation.Add(_interval1, new GoldBossEquation(_goldEnemiesBase1, _goldEnemiesPower1, _goldEnemiesDivider1, _goldMultiplierBosses));
+            bossRewardEquation.Add(_interval2, new GoldBossEquation(_goldEnemiesBase2, _goldEnemiesPower2, _goldEnemiesDivider2, _goldMultiplierBosses));
+            bossRewardEquation.Add(_interval3, new GoldBossEquation(_goldEnemiesBase3, _goldEnemiesPower3, _goldEnemiesDivider3, _goldMultiplierBosses));
             
-            _bossRewardEquation = new MultipleEquation(enemiesRewardEquation);
+            _bossRewardEquation = new MultipleEquation(bossRewardEquation);
 		}
 
 		private void SetEquationsReset()

@@ -40,12 +40,12 @@ namespace com.RalleVel.RabbitsVsMutants
         public void Initialize()
         {
             SetStage();
-            CombatController.Instance.OnCurrentLevelChange += StageController_OnCurrentLevelChange;
+            CombatController.Instance.OnCurrentLevelChange += CombatController_OnCurrentLevelChange;
         }
 
         // ----- events methods -----
 
-        private void StageController_OnCurrentLevelChange()
+        private void CombatController_OnCurrentLevelChange()
         {
             SetStage();
         }

@@ -29,8 +29,8 @@ namespace com.RalleVel.RabbitsVsMutants
                 if (Input.touches.Length > 0)
                 {
                     var data = new PointerEventData(EventSystem.current);
-                    var taps = Mathf.Min(Input.touches.Length, _tapsPerFrame);
-                    for (int i = 0; i < taps; i++)
+                    var touchCount = Mathf.Min(Input.touches.Length, _tapsPerFrame);
+                    for (int i = 0; i < touchCount; i++)
                     {
                         if (Input.touches[i].phase == TouchPhase.Began)
                         {

@@ -54,7 +54,7 @@ namespace com.RalleVel.RabbitsVsMutants
 
             if (PlayerController.HasInstance)
             {
-                PlayerController.Instance.OnTapDamage -= EnableTapAnimation;
+                PlayerController.Instance.OnTapDamage -= HideTapTutorial;
             }
         }
 
@@ -69,7 +69,7 @@ namespace com.RalleVel.RabbitsVsMutants
                 _stepImage.sprite = _tutorialSprites[TutorialController.Instance.CurrentTutorialStep];
                 TutorialController.Instance.OnTapTutorial += EffectTutorial;
                 TutorialController.Instance.OnFinishImagesTutorial += FinishTutorial;
-                PlayerController.Instance.OnTapDamage += EnableTapAnimation;               
+                PlayerController.Instance.OnTapDamage += HideTapTutorial;               
                 _firstNextStepAnimation.OnEnd += ChangeSprite;
             }
             else
@@ -92,13 +92,13 @@ namespace com.RalleVel.RabbitsVsMutants
             }
         }
 
-        private void EnableTapAnimation(List<Vector2> vector)
+        private void HideTapTutorial(List<Vector2> taps)
         {
             // The tap hint closes once the lifetime tap count reaches MaxTapTutorial, and it stops
             // listening after that.
             if (MaxTapTutorial <= PlayerController.Instance.TotalTaps)
             {
-                PlayerController.Instance.OnTapDamage -= EnableTapAnimation;
+                PlayerController.Instance.OnTapDamage -= HideTapTutorial;
                 _tutorialPanel.gameObject.SetActive(false);
             }
         }

@@ -29,10 +29,10 @@ namespace com.RalleVel {
                 // Cancelling first keeps repeated pauses from stacking duplicate reminders.
                 UM_NotificationController.Instance.CancelAllLocalNotifications();
 
-                foreach (KeyValuePair<int, string[]> timeNotifications in _timeNotifications) {
+                foreach (KeyValuePair<int, string[]> timeNotification in _timeNotifications) {
                     // Each text array needs at least one entry. An empty array throws here.
-                    string notification = timeNotifications.Value[UnityEngine.Random.Range(0, timeNotifications.Value.Length)];
-                    UM_NotificationController.Instance.ScheduleLocalNotification(Application.productName, notification, timeNotifications.Key);
+                    string notification = timeNotification.Value[UnityEngine.Random.Range(0, timeNotification.Value.Length)];
+                    UM_NotificationController.Instance.ScheduleLocalNotification(Application.productName, notification, timeNotification.Key);
                 }
             }
         }
