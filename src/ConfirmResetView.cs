@@ -123,11 +123,11 @@ namespace com.RalleVel.RabbitsVsMutants
                     // A null treasure has two causes, told apart by lockedFriends.
                     if (lockedFriends)
                     {
-                        _treasureInfoText.text = string.Format("<b>No treasure earned!</b>\nYou must unlock new bunnies!");
+                        _treasureInfoText.text = "<b>No treasure earned!</b>\nYou must unlock new bunnies!";
                     }
                     else
                     {
-                        _treasureInfoText.text = string.Format("<b>No treasure earned!</b>\nYou've got all the treasures!");
+                        _treasureInfoText.text = "<b>No treasure earned!</b>\nYou've got all the treasures!";
                     }
                 }
             }

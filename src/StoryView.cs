@@ -111,7 +111,7 @@ namespace com.RalleVel.RabbitsVsMutants
                 }
 
                 currentText.Append(text[i]);
-                _dialogueText.text = string.Format("{0}", currentText.ToString());
+                _dialogueText.text = currentText.ToString();
                 // Each letter waits a random time between the min and max lapse, which gives an
                 // uneven typing rhythm.
                 yield return Timing.WaitForSeconds(UnityEngine.Random.Range(_minTimeLapse, _maxTimeLapse));

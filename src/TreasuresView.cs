@@ -143,7 +143,7 @@ namespace com.RalleVel.RabbitsVsMutants
         {
             if (ResetController.Instance.CanReset)
             {
-                _resetButtonText.text = string.Format("Travel to\nthe past");
+                _resetButtonText.text = "Travel to\nthe past";
                 UIHelper.SetButtonInteractable(_resetButton, true);
                 // Once reset is allowed the handler is removed; this assumes CanReset does not
                 // become false again while the screen exists.
